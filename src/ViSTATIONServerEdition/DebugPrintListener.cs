@@ -1,0 +1,4 @@
+namespace ViSTATIONServerEdition
+{
+    public delegate void DebugPrintListener(string text);
+}
