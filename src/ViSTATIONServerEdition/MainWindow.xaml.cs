@@ -251,8 +251,14 @@ namespace ViSTATIONServerEdition
             {
                 applicationClosing = true;
 
+                MsgBoxShutdown msgBoxShutdown = new MsgBoxShutdown();
+                msgBoxShutdown.Owner = this;
+                msgBoxShutdown.Show();
+
                 xampp.Stop();
                 vistationJavaApp.Stop();
+
+                msgBoxShutdown.Close();
             }
             else
             {
@@ -271,6 +277,7 @@ namespace ViSTATIONServerEdition
 
         private void KillJavaApp()
         {
+            _ = KillJavaAppAsync();
         }
 
         private async Task KillJavaAppAsync()
