@@ -26,6 +26,7 @@ namespace ViSTATIONServerEdition
 
             if (timeNow > timeNextCheck)
             {
+                Preferences.SWUpdateLastCheck = timeNow.ToString("o");
                 CheckForSWUpdate(appVersion, onSoftwareUpdateAvailable);
             }
         }
