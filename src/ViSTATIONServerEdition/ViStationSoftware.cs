@@ -36,7 +36,7 @@ namespace ViSTATIONServerEdition
 
                 Directory.CreateDirectory(htmlPath);
 
-                string userDir = Path.Combine(Path.GetFullPath(htmlPath), "user");
+                string userDir = Path.Combine(Path.GetFullPath(htmlPath), "user") + Path.DirectorySeparatorChar;
                 var fastZip = new FastZip();
                 fastZip.ExtractZip(vistationZipPath, htmlPath, FastZip.Overwrite.Prompt, filePath => !filePath.StartsWith(userDir), null, null, true);
 
