@@ -50,7 +50,7 @@ namespace ViSTATIONServerEdition
             string vistationVersion = await GetAsync("http://vendor.example/vistation/windows_vistation.info");
             if (vistationVersion != null)
             {
-                if (vistationVersion.CompareTo(appVersion) > 0)
+                if (Version.TryParse(vistationVersion.Trim(), out Version serverVersion) && serverVersion > new Version(appVersion))
                 {
                     onSoftwareUpdateAvailable();
                 }
