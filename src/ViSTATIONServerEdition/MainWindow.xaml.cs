@@ -339,9 +339,17 @@ namespace ViSTATIONServerEdition
                             // Neue Version einspielen
                             copyUserDir(xampp.getHtmlPath(), workingDir);
                             Utils.DeleteDirectory(xampp.getHtmlPath());
-                            vistationSoftware.Inititialize(xampp.getHtmlPath());
+                            string vistationSoftwareError = vistationSoftware.Inititialize(xampp.getHtmlPath());
                             copyUserDir(workingDir, xampp.getHtmlPath());
-                            vistationJavaApp.Start(this, workingDir, vistationSoftware.jarFilepath, jre.exePath);
+                            if (vistationSoftwareError == null)
+                            {
+                                vistationJavaApp.Start(this, workingDir, vistationSoftware.jarFilepath, jre.exePath);
+                            }
+                            else
+                            {
+                                labelViStationStatus.Content = "ERROR";
+                                MessageBox.Show(vistationSoftwareError, "Exception in Initialization");
+                            }
                         }
                         break;
                     case ViStationJavaApp.ExitCode.Restart:
